@@ -116,11 +116,11 @@ namespace Tests
         static string HoldsFromEnterToEnter(ProgramRun run)
         {
             run.Send("\r");
-            var held = run.WaitFor("wstrzymany w sekcji krytycznej");
+            int passes = run.WaitFor("wstrzymany w sekcji krytycznej").Count(c => c == ']');
             Thread.Sleep(2500);
-            Assert.Equal(held.Count(c => c == ']'), run.Count("]"));
+            Assert.Equal(passes, run.Count("]"));
             run.Send("\r");
-            run.WaitFor(_ => run.Count("]") > held.Count(c => c == ']'));
+            run.WaitFor(_ => run.Count("]") > passes);
             run.Send("\x1b");
             Assert.Equal(0, run.WaitForExit());
             Assert.EndsWith("\n\nKoniec.\n", run.Output);
