@@ -13,17 +13,18 @@ namespace Tests
         public void ThreadStatic_each_thread_counts_in_its_own_copy()
         {
             using var run = new ProgramRun("001_ThreadStatic", "ThreadStatic");
-            run.WaitFor(o => Regex.Matches(o, "Wątek: ").Count == 4);
+            run.WaitFor(_ => run.Count("Wątek: ") == 4);
             run.Send("\n");
             Assert.Equal(0, run.WaitForExit());
 
-            var counts = run.Lines.SkipLast(1)
+            var lines = run.Lines;
+            var counts = lines.SkipLast(1)
                 .Select(line => Regex.Match(line, @"^Wątek: (\d+), licznik=(\d+)$"))
-                .Select(m => (thread: m.Groups[1].Value, value: int.Parse(m.Groups[2].Value)));
-            Assert.Equal(4, counts.Count());
+                .Select(m => (thread: m.Groups[1].Value, value: int.Parse(m.Groups[2].Value))).ToList();
+            Assert.Equal(4, counts.Count);
             foreach (var thread in counts.GroupBy(c => c.thread))
                 Assert.Equal(Enumerable.Range(1, thread.Count()), thread.Select(c => c.value));
-            Assert.Equal("Koniec, licznik=0", run.Lines.Last());
+            Assert.Equal("Koniec, licznik=0", lines.Last());
         }
 
         [Fact]
