@@ -116,7 +116,7 @@ namespace ParallelForDemo
 
             Console.WriteLine("Wylosowane liczby: " + s +
               "\nLiczba pasujących liczb: " + licznik +
-              "\nSuma: " + suma + "\nŚrednia: " + ((double)suma / licznik));
+              "\nSuma: " + suma + "\nŚrednia: " + (licznik > 0 ? (double)suma / licznik : 0));
         }
 
     }
