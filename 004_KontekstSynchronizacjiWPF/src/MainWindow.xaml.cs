@@ -22,9 +22,7 @@ namespace KontekstSynchronizacji_WPF
         }
         private void ustawWartoscPaskaPostepu_KontekstSynchronizacji(object parametr)
         {
-            int wartosc;
-            wartosc = (int)parametr;
-            progressBar1.Value = wartosc;
+            progressBar1.Value = (int)parametr;
         }
         private void kontrolaPaskaPostepu_KontekstSynchronizacji(Object parametr)
         {
