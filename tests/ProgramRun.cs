@@ -30,15 +30,21 @@ namespace Tests
             start.Environment["LANG"] = "C.UTF-8";
             start.Environment["TERM"] = "xterm";
             start.RedirectStandardInput = start.RedirectStandardOutput = true;
-            start.StandardOutputEncoding = Encoding.UTF8;
             process.Start();
-            var printed = process.StandardOutput;
+            var printed = process.StandardOutput.BaseStream;
             reader = new Thread(() =>
             {
-                var buffer = new char[256];
+                // Bytes straight from the pipe: StreamReader.Read with a small buffer was seen to
+                // hold back text already received while it waited for more.
+                var decoder = Encoding.UTF8.GetDecoder();
+                var bytes = new byte[4096];
+                var chars = new char[Encoding.UTF8.GetMaxCharCount(bytes.Length)];
                 int count;
-                while ((count = printed.Read(buffer, 0, buffer.Length)) > 0)
-                    lock (output) output.Append(buffer, 0, count);
+                while ((count = printed.Read(bytes, 0, bytes.Length)) > 0)
+                {
+                    int decoded = decoder.GetChars(bytes, 0, count, chars, 0);
+                    lock (output) output.Append(chars, 0, decoded);
+                }
             }) { IsBackground = true };
             reader.Start();
         }
