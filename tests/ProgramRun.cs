@@ -80,10 +80,13 @@ namespace Tests
 
         public int Count(string text) => Regex.Matches(Output, Regex.Escape(text)).Count;
 
-        /// <summary>Waits at most 60 s for the program to end, then for all it printed.</summary>
+        /// <summary>
+        /// Waits at most 120 s for the program to end, then for all it printed. Mono was seen to
+        /// take up to about a minute to end a program whose pool threads lay idle.
+        /// </summary>
         public int WaitForExit()
         {
-            if (!process.WaitForExit(60000))
+            if (!process.WaitForExit(120000))
                 throw new TimeoutException("Still running; printed so far:\n" + Output);
             reader.Join(5000);
             return process.ExitCode;
